@@ -96,7 +96,7 @@ namespace Morph
 				TransformationInProgress = false;
 
 				// Read In Settings
-				ts = TransformationSettings.Open( Application.LocalUserAppDataPath + "\\morph.ini" );
+				ts = TransformationSettings.Open( System.IO.Path.Combine( Application.LocalUserAppDataPath, "morph.ini" ) );
                 
 			}
 			catch (Exception ex)
@@ -401,7 +401,7 @@ namespace Morph
 			{
 				case MouseButtons.Left:
 				{
-					pictureBox1.SetPoint(new Point(e.X, e.Y));
+					((MorphImage)sender).SetPoint(new Point(e.X, e.Y));
 				}
 					break;
 				case MouseButtons.Right:
@@ -420,7 +420,7 @@ namespace Morph
 			{
 				case MouseButtons.Left:
 				{
-					pictureBox2.SetPoint(new Point(e.X, e.Y));
+					((MorphImage)sender).SetPoint(new Point(e.X, e.Y));
 				}
 					break;
 				case MouseButtons.Right:
@@ -744,7 +744,7 @@ namespace Morph
 
 			// TemplateName is used as a format string with the counter as {0}. The post-increment
 			// gives each saved frame the next number.
-			string FullPath = ts.TargetPath + "\\" + string.Format(ts.TemplateName, ts.ImageCounter++) + Suffix;
+			string FullPath = System.IO.Path.Combine(ts.TargetPath, string.Format(ts.TemplateName, ts.ImageCounter++) + Suffix);
 
             if (ts.ImageFormat == IMAGE_FORMAT.IMAGE_FORMAT_JPG)
 			{
