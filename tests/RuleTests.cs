@@ -79,7 +79,7 @@ namespace Morph.Tests
 			string dir = Ui.TempDir();
 			try
 			{
-				string src = Ui.Picture(dir, "a.png", 8, 8, Color.Red);
+				string src = Ui.Picture(dir, "a.pic", 8, 8, Color.Red);
 				string wsp = Path.Combine(dir, "w.wsp");
 				File.WriteAllLines(wsp, new[] { "# note", "", "SourceFile|" + src, "DestinationFile|" + src,
 					"p|1|2|3|4 # first", "#p|9|9|9|9", "p|5|6|7|8" });

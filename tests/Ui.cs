@@ -137,6 +137,10 @@ namespace Morph.Tests
 			return null;
 		}
 
+		/// <summary>
+		/// Writes a PNG under a name that Mono's file dialog does not take for an image: it makes
+		/// thumbnails of images on another thread, and can deadlock when closed meanwhile.
+		/// </summary>
 		public static string Picture(string dir, string name, int width, int height, Color color)
 		{
 			string path = Path.Combine(dir, name);
@@ -157,17 +161,15 @@ namespace Morph.Tests
 		}
 
 		/// <summary>
-		/// Opens the form's file dialogs in an empty folder in dir: none then starts in a folder
-		/// that an earlier test removed, or makes thumbnails (Mono's file view can deadlock when
-		/// the dialog closes while it makes them).
+		/// Opens the form's file dialogs in dir, so none starts in a folder that an earlier test
+		/// removed.
 		/// </summary>
 		public static MorphForm Shown(MorphForm form, string dir)
 		{
-			string start = Directory.CreateDirectory(Path.Combine(dir, "start")).FullName;
 			foreach (FieldInfo field in typeof(MorphForm).GetFields(Any))
 			{
 				if (typeof(FileDialog).IsAssignableFrom(field.FieldType))
-					((FileDialog)field.GetValue(form)).InitialDirectory = start;
+					((FileDialog)field.GetValue(form)).InitialDirectory = dir;
 			}
 			form.Show();
 			return form;
@@ -179,8 +181,8 @@ namespace Morph.Tests
 		public static MorphForm Loaded(string dir)
 		{
 			MorphForm form = Shown(new MorphForm(), dir);
-			string src = Picture(dir, "src.png", 40, 30, Color.Red);
-			string dst = Picture(dir, "dst.png", 20, 10, Color.Blue);
+			string src = Picture(dir, "src.pic", 40, 30, Color.Red);
+			string dst = Picture(dir, "dst.pic", 20, 10, Color.Blue);
 			Answer(() => Menu(form, "Load Source Image"), File(src, "Open"));
 			Answer(() => Menu(form, "Load Target Image"), File(dst, "Open"));
 			return form;
