@@ -1,6 +1,8 @@
 // Stand-in for the outside Mgc geometry library, which no package registry serves: only the
-// members that Morph calls, written from those callers. The triangulation is a real one
-// (Bowyer-Watson); points that repeat an earlier point are left out of the triangles.
+// members that Morph calls, written from those callers. The triangulation is a real one: the
+// vertices are swept in x order into a triangulation of their convex hull, whose edges are then
+// flipped until no vertex lies inside any triangle's circumcircle. A vertex that repeats another
+// is left out of the triangles.
 using System;
 using System.Collections.Generic;
 
@@ -27,83 +29,119 @@ namespace Mgc
 		public Delaunay2D( Vector2[] akVertex )
 		{
 			m_akVertex = akVertex;
-			int n = akVertex.Length;
-
-			// Three extra points far outside the bounding box enclose every vertex.
-			double minX = double.MaxValue, minY = double.MaxValue, maxX = double.MinValue, maxY = double.MinValue;
-			foreach( Vector2 v in akVertex )
-			{
-				minX = Math.Min( minX, v.x );
-				minY = Math.Min( minY, v.y );
-				maxX = Math.Max( maxX, v.x );
-				maxY = Math.Max( maxY, v.y );
-			}
-			double size = Math.Max( Math.Max( maxX - minX, maxY - minY ), 1.0 ) * 1000.0;
-			double midX = ( minX + maxX ) / 2, midY = ( minY + maxY ) / 2;
-			double[] px = new double[n + 3];
-			double[] py = new double[n + 3];
-			for( int i = 0; i < n; i++ )
-			{
-				px[i] = akVertex[i].x;
-				py[i] = akVertex[i].y;
-			}
-			px[n] = midX - size;		py[n] = midY - size;
-			px[n + 1] = midX + size;	py[n + 1] = midY - size;
-			px[n + 2] = midX;			py[n + 2] = midY + size;
-
 			List<int[]> triangles = new List<int[]>();
-			triangles.Add( Ccw( px, py, n, n + 1, n + 2 ) );
 
-			for( int i = 0; i < n; i++ )
+			List<int> sorted = new List<int>();
+			for( int i = 0; i < akVertex.Length; i++ )
+				sorted.Add( i );
+			sorted.Sort( ( i, j ) => akVertex[i].x != akVertex[j].x ? akVertex[i].x.CompareTo( akVertex[j].x ) : akVertex[i].y.CompareTo( akVertex[j].y ) );
+			List<int> order = new List<int>();
+			foreach( int i in sorted )
 			{
-				if( IsRepeated( px, py, i ) )
-					continue;
+				if( order.Count == 0 || akVertex[order[order.Count - 1]].x != akVertex[i].x || akVertex[order[order.Count - 1]].y != akVertex[i].y )
+					order.Add( i );
+			}
 
-				// Triangles whose circumcircle holds the point are removed; the edges of the hole
-				// that only one of them has are joined to the point.
-				List<int[]> bad = triangles.FindAll( t => InCircle( px, py, t, px[i], py[i] ) );
-				Dictionary<long, int[]> boundary = new Dictionary<long, int[]>();
-				foreach( int[] t in bad )
+			// The first vertices that share a line are joined to the first one off it.
+			int first = 2;
+			while( first < order.Count && Orient( order[0], order[1], order[first] ) == 0 )
+				first++;
+			List<int> hull = new List<int>();
+			if( first < order.Count )
+			{
+				bool left = Orient( order[0], order[1], order[first] ) > 0;
+				for( int i = 0; i < first; i++ )
+					hull.Add( order[left ? i : first - 1 - i] );
+				for( int i = 0; i + 1 < first; i++ )
+					triangles.Add( new int[] { hull[i], hull[i + 1], order[first] } );
+				hull.Add( order[first] );
+			}
+
+			// Each later vertex lies outside the hull so far: every hull edge it sees gets a
+			// triangle, and the vertex takes the place of that run of edges in the hull.
+			for( int k = first + 1; k < order.Count; k++ )
+			{
+				int q = order[k], h = hull.Count, start = -1;
+				bool[] visible = new bool[h];
+				for( int i = 0; i < h; i++ )
+				{
+					visible[i] = Orient( hull[i], hull[( i + 1 ) % h], q ) < 0;
+					if( visible[i] )
+						triangles.Add( new int[] { hull[( i + 1 ) % h], hull[i], q } );
+				}
+				for( int i = 0; i < h; i++ )
+				{
+					if( visible[i] && !visible[( i + h - 1 ) % h] )
+						start = i;
+				}
+				if( start < 0 )
+					continue;
+				int end = start;
+				while( visible[( end + 1 ) % h] )
+					end = ( end + 1 ) % h;
+				List<int> next = new List<int>();
+				for( int i = ( end + 1 ) % h; i != start; i = ( i + 1 ) % h )
+					next.Add( hull[i] );
+				next.Add( hull[start] );
+				next.Add( q );
+				hull = next;
+			}
+
+			// Lawson's flips: an edge whose opposite vertex lies inside the circumcircle of the
+			// triangle on its other side is replaced by the other diagonal.
+			Dictionary<long, int> owner = new Dictionary<long, int>();
+			bool flipped = true;
+			while( flipped )
+			{
+				flipped = false;
+				owner.Clear();
+				for( int t = 0; t < triangles.Count; t++ )
 				{
 					for( int e = 0; e < 3; e++ )
-					{
-						int a = t[e], b = t[( e + 1 ) % 3];
-						long key = EdgeKey( a, b );
-						if( boundary.ContainsKey( key ) )
-							boundary.Remove( key );
-						else
-							boundary.Add( key, new int[] { a, b } );
-					}
-					triangles.Remove( t );
+						owner[DirectedKey( triangles[t][e], triangles[t][( e + 1 ) % 3] )] = t;
 				}
-				foreach( int[] e in boundary.Values )
-					triangles.Add( new int[] { e[0], e[1], i } );
+				for( int t = 0; t < triangles.Count && !flipped; t++ )
+				{
+					for( int e = 0; e < 3 && !flipped; e++ )
+					{
+						int a = triangles[t][e], b = triangles[t][( e + 1 ) % 3], c = triangles[t][( e + 2 ) % 3];
+						int u;
+						if( !owner.TryGetValue( DirectedKey( b, a ), out u ) )
+							continue;
+						int d = triangles[u][0] + triangles[u][1] + triangles[u][2] - a - b;
+						if( InCircle( a, b, c, d ) )
+						{
+							triangles[t] = new int[] { a, d, c };
+							triangles[u] = new int[] { d, b, c };
+							flipped = true;
+						}
+					}
+				}
 			}
-
-			triangles.RemoveAll( t => t[0] >= n || t[1] >= n || t[2] >= n );
 
 			m_iTriangleQuantity = triangles.Count;
 			m_akTriangle = new Triangle[triangles.Count];
-			Dictionary<long, Edge> edges = new Dictionary<long, Edge>();
-			for( int i = 0; i < triangles.Count; i++ )
+			List<Edge> edges = new List<Edge>();
+			for( int t = 0; t < triangles.Count; t++ )
 			{
-				m_akTriangle[i] = new Triangle();
-				m_akTriangle[i].m_aiVertex = triangles[i];
+				m_akTriangle[t] = new Triangle();
+				m_akTriangle[t].m_aiVertex = triangles[t];
 				for( int e = 0; e < 3; e++ )
 				{
-					int a = triangles[i][e], b = triangles[i][( e + 1 ) % 3];
-					long key = EdgeKey( a, b );
-					if( !edges.ContainsKey( key ) )
+					int a = triangles[t][e], b = triangles[t][( e + 1 ) % 3];
+					// An inner edge is listed from the side where it runs from the lower index, a
+					// hull edge from its only side.
+					if( a < b || !owner.ContainsKey( DirectedKey( b, a ) ) )
 					{
 						Edge edge = new Edge();
 						edge.m_aiVertex[0] = a;
 						edge.m_aiVertex[1] = b;
-						edges.Add( key, edge );
+						edges.Add( edge );
 					}
 				}
 			}
 			m_iEdgeQuantity = edges.Count;
-			m_akEdge = new List<Edge>( edges.Values ).ToArray();
+			m_akEdge = edges.ToArray();
 		}
 
 		/// <summary>
@@ -111,51 +149,43 @@ namespace Mgc
 		/// </summary>
 		public bool InTriangle( Vector2 a, Vector2 b, Vector2 c, Vector2 p )
 		{
-			double d1 = Cross( a.x, a.y, b.x, b.y, p.x, p.y );
-			double d2 = Cross( b.x, b.y, c.x, c.y, p.x, p.y );
-			double d3 = Cross( c.x, c.y, a.x, a.y, p.x, p.y );
+			double d1 = Cross( a, b, p );
+			double d2 = Cross( b, c, p );
+			double d3 = Cross( c, a, p );
 			bool hasNeg = d1 < 0 || d2 < 0 || d3 < 0;
 			bool hasPos = d1 > 0 || d2 > 0 || d3 > 0;
 			return !( hasNeg && hasPos );
 		}
 
-		private static double Cross( double ax, double ay, double bx, double by, double px, double py )
+		// Positive when p lies left of the line from a to b.
+		private static double Cross( Vector2 a, Vector2 b, Vector2 p )
 		{
-			return ( bx - ax ) * ( py - ay ) - ( by - ay ) * ( px - ax );
+			return ( b.x - a.x ) * ( p.y - a.y ) - ( b.y - a.y ) * ( p.x - a.x );
 		}
 
-		private static bool IsRepeated( double[] px, double[] py, int i )
+		private double Orient( int a, int b, int p )
 		{
-			for( int j = 0; j < i; j++ )
-			{
-				if( px[j] == px[i] && py[j] == py[i] )
-					return true;
-			}
-			return false;
+			return Cross( m_akVertex[a], m_akVertex[b], m_akVertex[p] );
 		}
 
-		private static long EdgeKey( int a, int b )
+		private long DirectedKey( int a, int b )
 		{
-			return ( (long)Math.Min( a, b ) << 32 ) | (uint)Math.Max( a, b );
+			return (long)a * m_akVertex.Length + b;
 		}
 
-		private static int[] Ccw( double[] px, double[] py, int a, int b, int c )
+		// Whether d lies inside the circumcircle of the counter-clockwise triangle abc, by more
+		// than the rounding of the determinant, so that no flip is ever undone.
+		private bool InCircle( int a, int b, int c, int d )
 		{
-			if( Cross( px[a], py[a], px[b], py[b], px[c], py[c] ) < 0 )
-				return new int[] { a, c, b };
-			return new int[] { a, b, c };
-		}
-
-		// Strictly inside the circumcircle of counter-clockwise triangle t.
-		private static bool InCircle( double[] px, double[] py, int[] t, double x, double y )
-		{
-			double ax = px[t[0]] - x, ay = py[t[0]] - y;
-			double bx = px[t[1]] - x, by = py[t[1]] - y;
-			double cx = px[t[2]] - x, cy = py[t[2]] - y;
-			double det = ( ax * ax + ay * ay ) * ( bx * cy - cx * by )
-				- ( bx * bx + by * by ) * ( ax * cy - cx * ay )
-				+ ( cx * cx + cy * cy ) * ( ax * by - bx * ay );
-			return det > 0;
+			Vector2 p = m_akVertex[d];
+			double ax = m_akVertex[a].x - p.x, ay = m_akVertex[a].y - p.y;
+			double bx = m_akVertex[b].x - p.x, by = m_akVertex[b].y - p.y;
+			double cx = m_akVertex[c].x - p.x, cy = m_akVertex[c].y - p.y;
+			double a2 = ax * ax + ay * ay, b2 = bx * bx + by * by, c2 = cx * cx + cy * cy;
+			double det = a2 * ( bx * cy - cx * by ) - b2 * ( ax * cy - cx * ay ) + c2 * ( ax * by - bx * ay );
+			double bound = a2 * ( Math.Abs( bx * cy ) + Math.Abs( cx * by ) ) + b2 * ( Math.Abs( ax * cy ) + Math.Abs( cx * ay ) )
+				+ c2 * ( Math.Abs( ax * by ) + Math.Abs( bx * ay ) );
+			return det > bound * 1e-12;
 		}
 	}
 }
