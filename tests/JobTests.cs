@@ -16,6 +16,8 @@ namespace Morph.Tests
 	{
 		readonly string dir = Ui.TempDir();
 		readonly string ini = Path.Combine(Application.LocalUserAppDataPath, "morph.ini");
+		// The four corner pairs listed after loading the 40x30 source and the 20x10 target.
+		static readonly string[] Corners = { "0 / 0 = 0 / 0", "39 / 0 = 19 / 0", "0 / 29 = 0 / 9", "39 / 29 = 19 / 9" };
 
 		public JobTests()
 		{
@@ -67,7 +69,7 @@ namespace Morph.Tests
 				Assert.Equal(new Size(40, 30), src.Image.Size);
 				Assert.InRange(Math.Min(panel.Width / 2 - src.Width, panel.Height - src.Height), 0, 1);
 				Assert.InRange(dst.Left, panel.Width / 2, panel.Width);
-				Assert.Equal(new[] { "0 / 0 = 0 / 0", "39 / 0 = 19 / 0", "0 / 29 = 0 / 9", "39 / 29 = 19 / 9" }, Ui.Pairs(form));
+				Assert.Equal(Corners, Ui.Pairs(form));
 			}
 		}
 
@@ -133,7 +135,7 @@ namespace Morph.Tests
 				Ui.Answer(() => Ui.Tool(form, "Revert"), Ui.Press("No"));
 				Assert.Equal(5, Ui.Pairs(form).Count);
 				Ui.Answer(() => Ui.Tool(form, "Revert"), Ui.Press("Yes"));
-				Assert.Equal(new[] { "0 / 0 = 0 / 0", "39 / 0 = 19 / 0", "0 / 29 = 0 / 9", "39 / 29 = 19 / 9" }, Ui.Pairs(form));
+				Assert.Equal(Corners, Ui.Pairs(form));
 			}
 		}
 
