@@ -682,39 +682,46 @@ namespace Morph
 			int l = ts.NumImagesToCreate - 1;
 
 			int count = ts.NumImagesToCreate;
-			for (int i = 0; i < count; i++)
+			// A frame that fails to save still releases the bitmaps and the flag, so later runs
+			// are not blocked.
+			try
 			{
-				FrameManager(SrcBitmap, 
-					DestBitmap, 
-					TargetBitmap, 
-					ImgSrc.mPointArray, 
-					ImgDest.mPointArray, 
-					WorkVertices, 
-					l,
-					k,
-					ts);
+				for (int i = 0; i < count; i++)
+				{
+					FrameManager(SrcBitmap, 
+						DestBitmap, 
+						TargetBitmap, 
+						ImgSrc.mPointArray, 
+						ImgDest.mPointArray, 
+						WorkVertices, 
+						l,
+						k,
+						ts);
 
-				SaveTarget(TargetBitmap, ts);
+					SaveTarget(TargetBitmap, ts);
 
-				progressBarImageCreation.Value = k;
+					progressBarImageCreation.Value = k;
 
-				Application.DoEvents();
+					Application.DoEvents();
 				
-				k++;
-				l--;
+					k++;
+					l--;
+				}
 			}
+			finally
+			{
+				progressBarImageCreation.Visible = false;
 
-			progressBarImageCreation.Visible = false;
-
-			// Clean Up
-			DestBitmap.Dispose();
-			SrcBitmap.Dispose();
-			TargetBitmap.Dispose();
+				// Clean Up
+				DestBitmap.Dispose();
+				SrcBitmap.Dispose();
+				TargetBitmap.Dispose();
 			
-			// Config
-			ts.Save();
+				// Config
+				ts.Save();
 
-			TransformationInProgress = false;
+				TransformationInProgress = false;
+			}
 		}
 
 		private void SaveTarget( Bitmap TargetBitmap, TransformationSettings ts)
@@ -821,6 +828,8 @@ namespace Morph
 			// Triangle vertex indices point into WorkVertices, SrcPoints and DestPoints alike.
 			// This works only while both point lists have the same count and order.
 			Delaunay2D delPoints = new Delaunay2D(WorkVertices);
+			// The cached triangle belongs to the last frame's triangulation.
+			sFoundTriangleIndex = -1;
 
 			// Interpolate and draw points
 			InterpolateFrame(SrcBitmap, 

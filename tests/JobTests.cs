@@ -248,6 +248,52 @@ namespace Morph.Tests
 		}
 
 		[Fact]
+		public void Morph_EachFrameLooksUpItsOwnTriangles()
+		{
+			// Gray in, gray or black out: a pixel warped through a triangle of an earlier frame's
+			// triangulation samples outside the image and takes a marker color.
+			string src = Ui.Picture(dir, "gray1.pic", 40, 30, Color.Gray), dst = Ui.Picture(dir, "gray2.pic", 20, 10, Color.Gray);
+			string wsp = Path.Combine(dir, "quad.wsp");
+			File.WriteAllLines(wsp, new[] { "SourceFile|" + src, "DestinationFile|" + dst, "p|0|0|9|2", "p|39|0|16|0", "p|0|29|0|5", "p|39|29|11|5" });
+			using (MorphForm form = Ui.Shown(new MorphForm(), dir))
+			{
+				Ui.Answer(() => Ui.Menu(form, "Load Workspace"), Ui.File(wsp, "Open"));
+				Ui.Answer(() => Ui.Tool(form, "Morph"), dialog =>
+				{
+					SettingsDlg settings = (SettingsDlg)dialog;
+					settings.NumImagesToCreate = 3;
+					settings.TargetPath = dir;
+					settings.ImageFormat = IMAGE_FORMAT.IMAGE_FORMAT_GIF;
+					Ui.Press("OK")(dialog);
+				});
+				using (Bitmap frame = new Bitmap(Path.Combine(dir, "morph001.gif")))
+				{
+					for (int x = 0; x < frame.Width; x++)
+						for (int y = 0; y < frame.Height; y++)
+							Assert.True(frame.GetPixel(x, y).GetSaturation() == 0, x + "," + y);
+				}
+			}
+		}
+
+		[Fact]
+		public void Morph_AFrameThatFailsToSaveLeavesTheNextRunFree()
+		{
+			using (MorphForm form = Ui.Loaded(dir))
+			{
+				Action<string> morph = target => Ui.Answer(() => Ui.Tool(form, "Morph"), dialog =>
+				{
+					((SettingsDlg)dialog).NumImagesToCreate = 2;
+					((SettingsDlg)dialog).TargetPath = target;
+					Ui.Press("OK")(dialog);
+				});
+				Assert.ThrowsAny<Exception>(() => morph(Path.Combine(dir, "missing")));
+				Assert.False(Ui.Get<ProgressBar>(form, "progressBarImageCreation").Visible);
+				morph(dir);
+				Assert.Equal(2, Directory.GetFiles(dir, "*.jpg").Length);
+			}
+		}
+
+		[Fact]
 		public void Morph_WithFewerThanThreePairsWritesNoFrames()
 		{
 			string outDir = Directory.CreateDirectory(Path.Combine(dir, "out")).FullName;
