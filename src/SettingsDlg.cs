@@ -436,6 +436,7 @@ namespace Morph
 			this.textBoxTargetSizePercent.Size = new System.Drawing.Size(56, 20);
 			this.textBoxTargetSizePercent.TabIndex = 4;
 			this.textBoxTargetSizePercent.Text = "100";
+			this.textBoxTargetSizePercent.Leave += new System.EventHandler(this.textBoxTargetSizePercent_Leave);
 			// 
 			// trackBar3
 			// 
@@ -602,6 +603,18 @@ namespace Morph
 			// example, 333 * 50 / 100 = 166, with the fraction truncated.
 			this.numericUpDownWidth.Value = ClampToRange(this.numericUpDownWidth, this.OriginalImageWidth * this.trackBar3.Value / 100);
 			this.numericUpDownHeight.Value = ClampToRange(this.numericUpDownHeight, this.OriginalImageHeight * this.trackBar3.Value / 100);
+		}
+
+		/// <summary>
+		/// A typed percentage in the track bar's 1..500 range moves the track bar; the text and the
+		/// size then follow the track bar, so other text reverts.
+		/// </summary>
+		private void textBoxTargetSizePercent_Leave(object sender, System.EventArgs e)
+		{
+			int val;
+			if(Int32.TryParse(this.textBoxTargetSizePercent.Text, out val) && val >= this.trackBar3.Minimum && val <= this.trackBar3.Maximum)
+				this.trackBar3.Value = val;
+			trackBar3_Scroll(sender, e);
 		}
 
 		private void radioButtonJpg_CheckedChanged(object sender, System.EventArgs e)
@@ -836,6 +849,7 @@ namespace Morph
 				if(value > 100) 
 					value = 100;
 				this.trackBar2.Value = value;
+				this.textBoxJpgQuality.Text = value.ToString();
 			}
 		}
 
@@ -872,7 +886,7 @@ namespace Morph
 
 		/// <summary>
 		/// Text in the track bar's 2..50 range is committed. Out-of-range numbers revert to the
-		/// track bar's value, and unparsable text is replaced by "10".
+		/// track bar's value, and unparsable text sets both to 10.
 		/// </summary>
 		private void textBoxNumImages_Leave(object sender, System.EventArgs e)
 		{
@@ -890,6 +904,7 @@ namespace Morph
 			}
 			catch(Exception)
 			{
+				this.trackBarNumImages.Value = 10;
 				this.textBoxNumImages.Text = "10";
 			}
 		}

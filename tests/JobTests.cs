@@ -234,7 +234,11 @@ namespace Morph.Tests
 					settings.TemplateName = "gif{0}";
 					settings.ImageFormat = IMAGE_FORMAT.IMAGE_FORMAT_GIF;
 					settings.ScaleButtonToShow = 1;
-					settings.ScaleValue = 50;
+					// A typed percentage counts once the box loses the focus.
+					TextBox percent = Ui.Get<TextBox>(settings, "textBoxTargetSizePercent");
+					percent.Focus();
+					percent.Text = "50";
+					Ui.FindButton(dialog, "OK").Focus();
 					settings.DrawDelaunay = true;
 					Ui.Press("OK")(dialog);
 				});
