@@ -61,7 +61,9 @@ namespace Morph
 		public void LoadImage( string filename )
 		{
 			mFileName = filename;
+			Image OldImage = Image;
 			Image = new Bitmap( filename );
+			OldImage.Dispose();
 			SizeMode = PictureBoxSizeMode.StretchImage;
 
 			ResetPoints();
