@@ -663,9 +663,6 @@ namespace Morph
 				WorkVertices[i]	= new Vector2();
 			}
 
-			// reset
-			sFoundTriangleIndex = -1;
-
 			// Pumps messages so the progress bar appears and the window repaints during the long
 			// pixel loop.
 			Application.DoEvents();
