@@ -591,7 +591,7 @@ namespace Morph
 			KSettingsDlg.NumImagesToCreate = ts.NumImagesToCreate;
 			KSettingsDlg.DrawDelaunay = ts.DrawDelaunay;
 			// The dialog defaults to the larger width and height of the two images.
-			KSettingsDlg.ImageWidth = Math.Max(ImgDest.Image.Width, ImgSrc.Image.Width);;
+			KSettingsDlg.ImageWidth = Math.Max(ImgDest.Image.Width, ImgSrc.Image.Width);
 			KSettingsDlg.ImageHeight = Math.Max(ImgDest.Image.Height, ImgSrc.Image.Height);
 			KSettingsDlg.TemplateName = ts.TemplateName;
 			KSettingsDlg.TargetPath = ts.TargetPath;
@@ -948,9 +948,9 @@ namespace Morph
 						// Blends each channel with the frame weights; the cast truncates. For
 						// example, dest R 200 at weight 1 and src R 100 at weight 3 with divider
 						// 0.25 give (200+300)*0.25 = 125.
-						Rdenom = (int)((double)(destColor.R * WeightDest + srcColor.R * WeightSrc) * divider);
-						Gdenom = (int)((double)(destColor.G * WeightDest + srcColor.G * WeightSrc) * divider);
-						Bdenom = (int)((double)(destColor.B * WeightDest + srcColor.B * WeightSrc) * divider);
+						Rdenom = (int)((destColor.R * WeightDest + srcColor.R * WeightSrc) * divider);
+						Gdenom = (int)((destColor.G * WeightDest + srcColor.G * WeightSrc) * divider);
+						Bdenom = (int)((destColor.B * WeightDest + srcColor.B * WeightSrc) * divider);
 
 						targetColor = Color.FromArgb(Rdenom, Gdenom, Bdenom);
 					}
@@ -1014,8 +1014,8 @@ namespace Morph
 				int xc = PointC.X - PointA.X;
 				int yc = PointC.Y - PointA.Y;
 
-				int px = PointA.X + (int)((double)s * (double)xb + (double)t * (double)xc);
-				int py = PointA.Y + (int)((double)s * (double)yb + (double)t * (double)yc);
+				int px = PointA.X + (int)(s * xb + t * xc);
+				int py = PointA.Y + (int)(s * yb + t * yc);
 				
 				// Coordinates outside the bitmap give a fixed marker color for the first side that
 				// fails, not a sampled pixel.
