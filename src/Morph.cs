@@ -99,9 +99,8 @@ namespace Morph
 				ts = TransformationSettings.Open( System.IO.Path.Combine( Application.LocalUserAppDataPath, "morph.ini" ) );
                 
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				string a = ex.Message;
 			}
 		}
 
@@ -623,10 +622,7 @@ namespace Morph
 				ts.ImageFormat = KSettingsDlg.ImageFormat;
 				ts.Save();
 
-				DateTime dtStart = DateTime.Now;
 				TransformImages(ImgSrc, ImgDest, ts);
-				DateTime dtEnd = DateTime.Now;
-				TimeSpan dTime = dtEnd - dtStart;
 			}
 
 		}
@@ -878,8 +874,6 @@ namespace Morph
 									  int WeightDest,
 									  double divider)
 		{
-			Graphics KGraphics = Graphics.FromImage(TargetBitmap);
-			
 			Color targetColor	= Color.Black;
 			Color srcColor		= Color.Black;
 			Color destColor	    = Color.Black;
@@ -957,8 +951,6 @@ namespace Morph
 					TargetBitmap.SetPixel(x, y, targetColor);
 				}
 					}
-
-				KGraphics.Dispose();
 
 		}
 

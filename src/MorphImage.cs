@@ -51,7 +51,6 @@ namespace Morph
 			mEditPoint.X = -1;
 			mEditPoint.Y = -1;
 			mHighlightedPoint = -1;
-			mFileName = "";
 
 			Image = new Bitmap( 1, 1 );
 			SizeMode = PictureBoxSizeMode.StretchImage;
