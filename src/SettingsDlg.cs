@@ -844,10 +844,10 @@ namespace Morph
 			{
 				// Clamps to the 10..100 range of the quality track bar, which would otherwise
 				// reject the value.
-				if(value < 10) 
-					value = 10;
-				if(value > 100) 
-					value = 100;
+				if(value < this.trackBar2.Minimum) 
+					value = this.trackBar2.Minimum;
+				if(value > this.trackBar2.Maximum) 
+					value = this.trackBar2.Maximum;
 				this.trackBar2.Value = value;
 				this.textBoxJpgQuality.Text = value.ToString();
 			}
