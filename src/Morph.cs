@@ -83,8 +83,8 @@ namespace Morph
 				panel1.Controls.Add(pictureBox1);
 				panel1.Controls.Add(pictureBox2);
 
-				pictureBox1.MouseDown += new MouseEventHandler(pictureBox1_MouseDown);
-				pictureBox2.MouseDown += new MouseEventHandler(pictureBox2_MouseDown);
+				pictureBox1.MouseDown += new MouseEventHandler(pictureBox_MouseDown);
+				pictureBox2.MouseDown += new MouseEventHandler(pictureBox_MouseDown);
 
 				Workspace = new WorkspaceData();
 
@@ -394,7 +394,7 @@ namespace Morph
 			RepositionImages();
 		}
 
-		private void pictureBox1_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+		private void pictureBox_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
 			switch(e.Button)
 			{
@@ -411,24 +411,6 @@ namespace Morph
 					break;
 			}
 		
-		}
-
-		private void pictureBox2_MouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
-		{
-			switch(e.Button)
-			{
-				case MouseButtons.Left:
-				{
-					((MorphImage)sender).SetPoint(new Point(e.X, e.Y));
-				}
-					break;
-				case MouseButtons.Right:
-				{
-					CommitPoints();
-					Workspace.UnsavedDataExists = true;
-				}
-					break;
-			}
 		}
 
 		private void menuItemLoadImageSource_Click(object sender, System.EventArgs e)
